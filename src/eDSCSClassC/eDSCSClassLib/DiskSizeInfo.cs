@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Forms;
+
+namespace eDSCS2C
+{
+    public partial class DiskSizeInfo
+    {
+        private uint m_ulFreeSpace = 0;
+        private uint m_ulUsedSpace = 0;
+        private uint m_ulTotalSize = 0;
+        private uint m_ulDafaultPreservedSpace = 0;
+        private double m_dUsedSpace = 0;
+        private double m_dTotalSize = 0;
+        private double m_dFreeSpace = 0;
+        private ulong m_ull64FreeSpaceInByte = 0;
+        private ulong m_ull64UsedSpaceInByte = 0;
+
+        public DiskSizeInfo(string strDirectoryName)
+        {
+            initialSizeInfo(strDirectoryName, 0);
+        }
+
+        public DiskSizeInfo(string strDirectoryName, uint ulDefaultPreservedSpace)
+        {
+            initialSizeInfo(strDirectoryName, ulDefaultPreservedSpace);
+        }
+
+        public uint FreeSpace
+        {
+            get { return m_ulFreeSpace; }
+        }
+
+        public uint UsedSpace
+        {
+            get { return m_ulUsedSpace; }
+        }
+
+        public uint TotalSpace
+        {
+            get { return m_ulTotalSize; }
+        }
+
+        public uint UsedPercentage
+        {
+            get
+            {
+                int iPercentage = (int)Math.Ceiling((double)(m_ulUsedSpace * 100) / (double)m_ulTotalSize);
+                if (iPercentage > 100)
+                    return 100;
+                else
+                    return (uint)iPercentage;
+            }
+        }
+
+        public uint FreePercentage
+        {
+            get
+            {
+                if (m_ulFreeSpace == 0)
+                    return 0;
+                else
+                    return ((m_ulFreeSpace * 100) / m_ulTotalSize);
+            }
+        }
+
+        public ulong FreeSpaceInByte
+        {
+            get { return m_ull64FreeSpaceInByte; }
+        }
+
+        public ulong UsedSpaceInByte
+        {
+            get { return m_ull64UsedSpaceInByte; }
+        }
+    }
+}
