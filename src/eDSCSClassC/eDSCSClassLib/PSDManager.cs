@@ -31,6 +31,11 @@ namespace eDSCS2C
             observerPSD = new PSDObserver();
         }
 
+        public void Show()
+        {
+            workerPSD.Show();
+        }
+
         public void Hide()
         {
             if (workerPSD.Force2Hide() == true)

@@ -62,6 +62,11 @@ namespace eDSCS2C
 			return true;
 		}
 
+		private bool checkLockable()
+		{
+			return ((status = Module.HTPSD_QueryLockable(m_typDiskType)) == 0);
+		}
+
 		public bool Force2Hide()
 		{
 			if(((status = Module.HTPSD_DiskHide(m_typDiskType)) != 0)
@@ -104,7 +109,7 @@ namespace eDSCS2C
 
 		public bool Close()
 		{
-			Module.HTPSD_DiskOpen(m_typDiskType);
+			status = Module.HTPSD_DiskClose(m_typDiskType);
 			if(status != 0){
 				throw new CCheckException(CCheckException.AP_ERROR_DEF.ERROR_CANT_CLOSE_MEDIA, status);
 			}
