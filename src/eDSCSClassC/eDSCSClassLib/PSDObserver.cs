@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Text;
+using System.Runtime.InteropServices;
 
 namespace eDSCS2C
 {
@@ -55,6 +56,46 @@ namespace eDSCS2C
                 throw new CCheckException(CCheckException.AP_ERROR_DEF.ERROR_REGISTRY);
             }
             m_strPSDPhysicalFilePath = new string(m_pchPSDPhysicalFilePath);
+        }
+
+        private unsafe void update_conponent(PSD_VDISK_TYPE type)
+        {
+            m_typDiskType = (uint)type;
+            m_pchPSDPhysicalFilePath = (sbyte*)Marshal.AllocHGlobal(260).ToPointer();
+            m_puchSupervisorKey = (byte*)Marshal.AllocHGlobal((int)SUPERVISOR_KEY_LENGTH).ToPointer();
+            m_strAvailableDiskLetter = new StringBuilder();
+            Refresh();
+        }
+
+        private void update_AvailableDiskLetter()
+        {
+            String strUsedDrives = String.Join("|", Environment.GetLogicalDrives()).ToUpper();
+            m_strAvailableDiskLetter.Length = 0;
+            for (char chLetter = 'D'; chLetter <= 'Z'; chLetter++)
+            {
+                if (strUsedDrives.IndexOf(chLetter + ":") < 0)
+                    m_strAvailableDiskLetter.Append(chLetter + ": ");
+            }
+            nAvailableDiskCount = (uint)(m_strAvailableDiskLetter.Length / 3);
+        }
+
+        private void update_PSDCapacity()
+        {
+            m_ullPSDCapacity = System.IO.File.Exists(get_FilePath()) ? (ulong)new System.IO.FileInfo(get_FilePath()).Length : EMPTY_PSD_SIZE;
+        }
+
+        private void update_PSDAutolockPeriod()
+        {
+            ulPSDAutolock = Module.HTPSD_QueryDiskTimeout(m_typDiskType);
+        }
+
+        private unsafe void update_PSDAuthKey()
+        {
+            status = Module.HT_GetSupervisorKey(m_puchSupervisorKey);
+            if (status != 0)
+            {
+                throw new CCheckException(CCheckException.AP_ERROR_DEF.ERROR_GETKEY_FAIL, status);
+            }
         }
 
         public PSDObserver(PSD_VDISK_TYPE type)
@@ -115,6 +156,7 @@ namespace eDSCS2C
         public void Refresh()
         {
             m_chPSDDiskLetter = Module.HTPSD_QueryDriveLetter(0);
+            m_strPSDDiskName = IsVisible() ? ((char)m_chPSDDiskLetter) + ":" : String.Empty;
             update_PSDPhysicalDiskFilePath();
             update_AvailableDiskLetter();
             update_PSDCapacity();
