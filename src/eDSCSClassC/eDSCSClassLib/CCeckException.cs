@@ -95,6 +95,12 @@ namespace eDSCS2C
 			updateErrorMessage();
 		}
 
+		private void updateErrorMessage()
+		{
+			m_strErrTitle = ((AP_ERROR_DEF)m_errAPErrorCode).ToString();
+			m_strErrMsg	  = String.Format("AP error code: {0}, API error code: {1}", m_errAPErrorCode, m_ulAPIErrorCode);
+		}
+
 		public uint APErrorCode
 		{
 			get { return m_errAPErrorCode;}

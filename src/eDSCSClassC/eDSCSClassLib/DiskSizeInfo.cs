@@ -25,6 +25,27 @@ namespace eDSCS2C
             initialSizeInfo(strDirectoryName, ulDefaultPreservedSpace);
         }
 
+        private void initialSizeInfo(string strDirectoryName, uint ulDefaultPreservedSpace)
+        {
+            char chSeparator = System.IO.Path.DirectorySeparatorChar;
+            string strPath = System.IO.Path.GetFullPath(strDirectoryName).TrimEnd(chSeparator) + chSeparator;
+            System.IO.DriveInfo driveInfo = null;
+            foreach (System.IO.DriveInfo drive in System.IO.DriveInfo.GetDrives())
+            {
+                if (strPath.StartsWith(drive.Name.TrimEnd(chSeparator) + chSeparator)
+                    && (driveInfo == null || drive.Name.Length > driveInfo.Name.Length))
+                    driveInfo = drive;
+            }
+            m_ulDafaultPreservedSpace = ulDefaultPreservedSpace;
+            ulong ull64PreservedSpaceInByte = (ulong)m_ulDafaultPreservedSpace << 20;
+            ulong ull64AvailableInByte = (ulong)driveInfo.AvailableFreeSpace;
+            m_ull64FreeSpaceInByte = (ull64AvailableInByte > ull64PreservedSpaceInByte) ? ull64AvailableInByte - ull64PreservedSpaceInByte : 0;
+            m_ull64UsedSpaceInByte = (ulong)(driveInfo.TotalSize - driveInfo.TotalFreeSpace);
+            m_ulTotalSize = (uint)((ulong)driveInfo.TotalSize >> 20);
+            m_ulUsedSpace = (uint)(m_ull64UsedSpaceInByte >> 20);
+            m_ulFreeSpace = (uint)(m_ull64FreeSpaceInByte >> 20);
+        }
+
         public uint FreeSpace
         {
             get { return m_ulFreeSpace; }
