@@ -24,6 +24,24 @@ namespace eDSCS2C
 			CCPSD				= 0x01
 		}
 
+		static bool CheckOtherAPsRunning(EDS_AP_ID idAPs)
+		{
+			for (int iBit = 0x01; iBit <= 0x80; iBit <<= 1)
+			{
+				if (((int)idAPs & iBit) == 0)
+					continue;
+				strAPName.Length = 0;
+				strAPName.Append(((EDS_AP_ID)iBit).ToString());
+				System.Threading.Mutex hMutex;
+				if (System.Threading.Mutex.TryOpenExisting(strAPName.ToString(), out hMutex))
+				{
+					hMutex.Close();
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public static bool IsEFSRunning()
 		{
 			return CheckOtherAPsRunning(EDS_AP_ID.EFS_BOTH);
