@@ -15,9 +15,8 @@ namespace eDSCSExample
                     size.TotalSpace, size.UsedSpace, size.UsedPercentage, size.FreeSpace, size.FreePercentage);
 
                 PSDManager manager = new PSDManager();
-                manager.SetDisplay(PSDManager.PSD_DISPLAY_STATUS.SHOW);
-
                 PSDObserver observer = new PSDObserver();
+                manager.SetDisplay(PSDManager.PSD_DISPLAY_STATUS.SHOW);
                 observer.Refresh();
                 Console.WriteLine("PSD letter: {0}, disk name: {1}", observer.get_PSDDiskName().TrimEnd(':'), observer.get_PSDDiskName());
                 Console.WriteLine("PSD file: {0}, capacity: {1} MB, auto-lock: {2} s",
