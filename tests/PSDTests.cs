@@ -107,6 +107,10 @@ namespace eDSCS2C.Tests
             Assert.True(observer.get_AvailableDiskCount() >= 1);
             for (uint i = 0; i < observer.get_AvailableDiskCount(); i++)
                 Assert.Matches("^[D-Z]:$", observer.get_AvailableDiskLetter(i));
+
+            File.Delete(m_strPSDFile);
+            observer.Refresh();
+            Assert.Equal(0ul, observer.get_PSDCapacity());
         }
 
         [Fact]

@@ -130,7 +130,7 @@ namespace eDSCS2C
 
         public ulong get_PSDCapacity()
         {
-            return ((ulong)m_ullPSDCapacity - (ulong)(DEFAULT_PSD_TABLE_SIZE << 20)) >> 20;
+            return (m_ullPSDCapacity > (ulong)(DEFAULT_PSD_TABLE_SIZE << 20)) ? ((ulong)m_ullPSDCapacity - (ulong)(DEFAULT_PSD_TABLE_SIZE << 20)) >> 20 : 0;
         }
 
         public uint get_PSDDiskAutolock()
