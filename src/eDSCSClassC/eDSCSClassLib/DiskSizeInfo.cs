@@ -15,6 +15,9 @@ namespace eDSCS2C
         private ulong m_ull64FreeSpaceInByte = 0;
         private ulong m_ull64UsedSpaceInByte = 0;
 
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true)]
+        private static extern bool GetDiskFreeSpaceEx(string lpDirectoryName, out ulong lpFreeBytesAvailable, out ulong lpTotalNumberOfBytes, out ulong lpTotalNumberOfFreeBytes);
+
         public DiskSizeInfo(string strDirectoryName)
         {
             initialSizeInfo(strDirectoryName, 0);
@@ -32,16 +35,24 @@ namespace eDSCS2C
             System.IO.DriveInfo driveInfo = null;
             foreach (System.IO.DriveInfo drive in System.IO.DriveInfo.GetDrives())
             {
-                if (strPath.StartsWith(drive.Name.TrimEnd(chSeparator) + chSeparator)
+                if (strPath.StartsWith(drive.Name.TrimEnd(chSeparator) + chSeparator, StringComparison.OrdinalIgnoreCase)
                     && (driveInfo == null || drive.Name.Length > driveInfo.Name.Length))
                     driveInfo = drive;
             }
             m_ulDafaultPreservedSpace = ulDefaultPreservedSpace;
             ulong ull64PreservedSpaceInByte = (ulong)m_ulDafaultPreservedSpace << 20;
-            ulong ull64AvailableInByte = (ulong)driveInfo.AvailableFreeSpace;
+            ulong ull64AvailableInByte, ull64TotalInByte, ull64TotalFreeInByte;
+            if (driveInfo != null)
+            {
+                ull64AvailableInByte = (ulong)driveInfo.AvailableFreeSpace;
+                ull64TotalInByte = (ulong)driveInfo.TotalSize;
+                ull64TotalFreeInByte = (ulong)driveInfo.TotalFreeSpace;
+            }
+            else if (!GetDiskFreeSpaceEx(strPath, out ull64AvailableInByte, out ull64TotalInByte, out ull64TotalFreeInByte)) // a network share has no DriveInfo
+                throw new System.ComponentModel.Win32Exception();
             m_ull64FreeSpaceInByte = (ull64AvailableInByte > ull64PreservedSpaceInByte) ? ull64AvailableInByte - ull64PreservedSpaceInByte : 0;
-            m_ull64UsedSpaceInByte = (ulong)(driveInfo.TotalSize - driveInfo.TotalFreeSpace);
-            m_ulTotalSize = (uint)((ulong)driveInfo.TotalSize >> 20);
+            m_ull64UsedSpaceInByte = ull64TotalInByte - ull64TotalFreeInByte;
+            m_ulTotalSize = (uint)(ull64TotalInByte >> 20);
             m_ulUsedSpace = (uint)(m_ull64UsedSpaceInByte >> 20);
             m_ulFreeSpace = (uint)(m_ull64FreeSpaceInByte >> 20);
         }
