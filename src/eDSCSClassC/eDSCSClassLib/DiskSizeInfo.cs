@@ -8,7 +8,7 @@ namespace eDSCS2C
         private uint m_ulFreeSpace = 0;
         private uint m_ulUsedSpace = 0;
         private uint m_ulTotalSize = 0;
-        private uint m_ulDafaultPreservedSpace = 0;
+        private uint m_ulDefaultPreservedSpace = 0;
         private double m_dUsedSpace = 0;
         private double m_dTotalSize = 0;
         private double m_dFreeSpace = 0;
@@ -39,8 +39,8 @@ namespace eDSCS2C
                     && (driveInfo == null || drive.Name.Length > driveInfo.Name.Length))
                     driveInfo = drive;
             }
-            m_ulDafaultPreservedSpace = ulDefaultPreservedSpace;
-            ulong ull64PreservedSpaceInByte = (ulong)m_ulDafaultPreservedSpace << 20;
+            m_ulDefaultPreservedSpace = ulDefaultPreservedSpace;
+            ulong ull64PreservedSpaceInByte = (ulong)m_ulDefaultPreservedSpace << 20;
             ulong ull64AvailableInByte, ull64TotalInByte, ull64TotalFreeInByte;
             if (driveInfo != null)
             {

@@ -58,7 +58,7 @@ namespace eDSCS2C
             m_strPSDPhysicalFilePath = new string(m_pchPSDPhysicalFilePath);
         }
 
-        private unsafe void update_conponent(PSD_VDISK_TYPE type)
+        private unsafe void update_component(PSD_VDISK_TYPE type)
         {
             m_typDiskType = (uint)type;
             m_pchPSDPhysicalFilePath = (sbyte*)Marshal.AllocHGlobal(260).ToPointer();
@@ -100,12 +100,12 @@ namespace eDSCS2C
 
         public PSDObserver(PSD_VDISK_TYPE type)
         {
-            update_conponent(type);
+            update_component(type);
         }
 
         public PSDObserver()
         {
-            update_conponent(PSD_VDISK_TYPE.VDISK);
+            update_component(PSD_VDISK_TYPE.VDISK);
         }
 
         public String get_AvailableDiskLetter(uint ulIndex)
