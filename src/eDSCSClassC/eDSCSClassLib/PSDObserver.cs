@@ -130,7 +130,7 @@ namespace eDSCS2C
 
         public ulong get_PSDCapacity()
         {
-            return (m_ullPSDCapacity > (ulong)(DEFAULT_PSD_TABLE_SIZE << 20)) ? ((ulong)m_ullPSDCapacity - (ulong)(DEFAULT_PSD_TABLE_SIZE << 20)) >> 20 : 0;
+            return (m_ullPSDCapacity > (DEFAULT_PSD_TABLE_SIZE << 20)) ? (m_ullPSDCapacity - (DEFAULT_PSD_TABLE_SIZE << 20)) >> 20 : 0;
         }
 
         public uint get_PSDDiskAutolock()
@@ -150,7 +150,7 @@ namespace eDSCS2C
 
         public bool IsVisible()
         {
-            return (Char.IsLetter((char)m_chPSDDiskLetter)) ? true : false;
+            return Char.IsLetter((char)m_chPSDDiskLetter);
         }
 
         public void Refresh()

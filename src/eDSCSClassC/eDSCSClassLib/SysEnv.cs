@@ -21,7 +21,7 @@ namespace eDSCS2C
                 String strFlag = System.Convert.ToString(bEnableFlag ? 1 : 0, 10);
                 try
                 {
-                    IntPtr hBuffer = Marshal.StringToHGlobalAnsi(strFlag.ToString());
+                    IntPtr hBuffer = Marshal.StringToHGlobalAnsi(strFlag);
                     pschAuth = (sbyte*)hBuffer.ToPointer();
 
                     if (Module.HT_WriteINIFileA(1, pschAuth) != 0)
@@ -45,7 +45,7 @@ namespace eDSCS2C
                 {
                     if (pschAuth != null)
                     {
-                        IntPtr hHandler = new IntPtr((void*)pschAuth);
+                        IntPtr hHandler = new IntPtr(pschAuth);
                         Marshal.FreeHGlobal(hHandler);
                     }
                 }
@@ -83,7 +83,7 @@ namespace eDSCS2C
                 {
                     if (pchStatus != null)
                     {
-                        IntPtr hHandler = new IntPtr((void*)pchStatus);
+                        IntPtr hHandler = new IntPtr(pchStatus);
                         Marshal.FreeHGlobal(hHandler);
                     }
                 }
